@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Num = System.Numerics;
 
 namespace UnityEngine
 {
@@ -38,21 +39,20 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Transform parent;
-        System.Numerics.Quaternion rotation = System.Numerics.Quaternion.Identity;
+        Num.Quaternion rotation = Num.Quaternion.Identity;
 
-        public Vector3 forward => Turn(System.Numerics.Vector3.UnitZ);
-        public Vector3 up => Turn(System.Numerics.Vector3.UnitY);
+        public Vector3 forward => Turn(Num.Vector3.UnitZ);
+        public Vector3 up => Turn(Num.Vector3.UnitY);
 
         // Degrees about the object's own axes, z then x then y, as the engine does.
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            const float toRadians = MathF.PI / 180f;
-            rotation *= System.Numerics.Quaternion.CreateFromYawPitchRoll(yAngle * toRadians, xAngle * toRadians, zAngle * toRadians);
+            rotation *= Num.Quaternion.CreateFromYawPitchRoll(yAngle * MathF.PI / 180, xAngle * MathF.PI / 180, zAngle * MathF.PI / 180);
         }
 
-        Vector3 Turn(System.Numerics.Vector3 axis)
+        Vector3 Turn(Num.Vector3 axis)
         {
-            var v = System.Numerics.Vector3.Transform(axis, rotation);
+            var v = Num.Vector3.Transform(axis, rotation);
             return new Vector3(v.X, v.Y, v.Z);
         }
     }
@@ -114,7 +114,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header)
@@ -122,7 +121,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class CreateAssetMenuAttribute : Attribute
     {
         public string fileName, menuName;
@@ -189,8 +187,6 @@ namespace UnityEngine
             Stop();
             frame = 0;
             quit = false;
-            Input.held.Clear();
-            Input.axes.Clear();
             Input.heldBefore.Clear();
             Microphone.Open(microphoneWav);
             Build(scene);
@@ -284,7 +280,7 @@ namespace UnityEngine
         }
 
         static float Distance(Vector3 a, Vector3 b) =>
-            System.Numerics.Vector3.Distance(new System.Numerics.Vector3(a.x, a.y, a.z), new System.Numerics.Vector3(b.x, b.y, b.z));
+            Num.Vector3.Distance(new Num.Vector3(a.x, a.y, a.z), new Num.Vector3(b.x, b.y, b.z));
 
         static void Send(MonoBehaviour behaviour, string message, params object[] args)
         {
