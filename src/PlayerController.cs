@@ -90,15 +90,13 @@ public class PlayerController : MonoBehaviour
             pauseMenuGO.SetActive(true);
         }
 
-        // When usingMic is true this branch runs the space-key controls and the other branch runs
-        // microphone controls.
         if (manager.playerSettings.usingMic == true)
         {
-            PlayerUsingSpace();
+            PlayerUsingMicControls();
         }
         else
         {
-            PlayerUsingMicControls();
+            PlayerUsingSpace();
         }       
     }
 
