@@ -115,13 +115,13 @@ public static class Program
 
     static T Add<T>(string name, GameObject parent = null) where T : Component, new() => Make(name, parent).AddComponent<T>();
 
-    static T Trigger<T>(string name, float y, float z, float radius = 2f) where T : Component, new()
+    static T Trigger<T>(string name, float y, float z) where T : Component, new()
     {
         var go = Make(name);
         go.transform.position = new Vector3(0, y, z);
         var collider = go.AddComponent<Collider>();
         collider.isTrigger = true;
-        collider.radius = radius;
+        collider.radius = 2;
         return go.AddComponent<T>();
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's audio: a microphone that hears a WAV file (16-bit PCM) played
-// once from the start of the run at the file's own rate, then silence; with no file, no device.
+// once from the start of the run at the file's own rate, then silence; with no file, no device. Recordings loop.
 using System;
 using System.IO;
 using System.Text;
@@ -18,7 +18,6 @@ namespace UnityEngine
     public class AudioClip
     {
         internal int samples, frequency;
-        internal bool loop;
         internal double start;
 
         internal long Written => (long)((Engine.time - start) * frequency);
@@ -77,14 +76,13 @@ namespace UnityEngine
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
-            recording = new AudioClip { samples = lengthSec * frequency, frequency = frequency, loop = loop, start = Engine.time };
+            recording = new AudioClip { samples = lengthSec * frequency, frequency = frequency, start = Engine.time };
             return recording;
         }
 
         public static int GetPosition(string deviceName)
         {
-            long written = recording.Written;
-            return (int)(recording.loop ? written % recording.samples : Math.Min(written, recording.samples));
+            return (int)(recording.Written % recording.samples);
         }
     }
 }

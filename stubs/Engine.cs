@@ -9,19 +9,11 @@ using Num = System.Numerics;
 
 namespace UnityEngine
 {
-    public struct Vector3
+    public record struct Vector3(float x, float y, float z)
     {
-        public float x, y, z;
-
-        public Vector3(float x, float y, float z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-        }
-
         public static Vector3 operator *(Vector3 v, float f) => new Vector3(v.x * f, v.y * f, v.z * f);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        internal Num.Vector3 numerics => new Num.Vector3(x, y, z);
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
@@ -184,7 +176,6 @@ namespace UnityEngine
 
         public static void Start(string scene, string microphoneWav)
         {
-            Stop();
             frame = 0;
             quit = false;
             Input.heldBefore.Clear();
@@ -196,19 +187,16 @@ namespace UnityEngine
         public static void Frame(Action input = null)
         {
             frame++;
-            foreach (var behaviour in Behaviours().Where(b => !b.started).ToList())
+            foreach (var behaviour in Behaviours().Where(b => !b.started))
             {
                 behaviour.started = true;
                 Send(behaviour, "OnEnable");
                 Send(behaviour, "Start");
             }
-            Catch(input);
-            foreach (var behaviour in Behaviours().Where(b => b.started).ToList())
+            Catch(() => { input?.Invoke(); return null; });
+            foreach (var behaviour in Behaviours().Where(b => b.started))
             {
-                if (behaviour.gameObject.activeInHierarchy)
-                {
-                    Send(behaviour, "Update");
-                }
+                Send(behaviour, "Update");
             }
             foreach (var (routine, _) in waiting.Where(w => w.frame <= frame).ToList())
             {
@@ -266,7 +254,7 @@ namespace UnityEngine
             var now = new HashSet<(Collider, Collider)>(
                 from trigger in colliders.Where(c => c.isTrigger)
                 from other in colliders.Where(c => c.gameObject.GetComponent<Rigidbody>() != null && c != trigger)
-                where Distance(trigger.transform.position, other.transform.position) <= trigger.radius + other.radius
+                where Num.Vector3.Distance(trigger.transform.position.numerics, other.transform.position.numerics) <= trigger.radius + other.radius
                 select (trigger, other));
             foreach (var pair in now.Union(touching).ToList())
             {
@@ -278,9 +266,6 @@ namespace UnityEngine
             }
             touching = now;
         }
-
-        static float Distance(Vector3 a, Vector3 b) =>
-            Num.Vector3.Distance(new Num.Vector3(a.x, a.y, a.z), new Num.Vector3(b.x, b.y, b.z));
 
         static void Send(MonoBehaviour behaviour, string message, params object[] args)
         {
@@ -305,7 +290,5 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        static void Catch(Action call) => Catch(() => { call?.Invoke(); return null; });
     }
 }
