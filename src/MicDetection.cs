@@ -20,8 +20,7 @@ public class MicDetection : MonoBehaviour
 
     public void MicrophoneToAudioClip()
     {
-        // With no device, microphoneClip stays null and later loudness reads use devices[0], which
-        // does not exist.
+        // With no device, microphoneClip stays null and loudness reads return 0.
         if(Microphone.devices.Length == 0)
         {
             Debug.Log("no microphone");
@@ -35,6 +34,10 @@ public class MicDetection : MonoBehaviour
     }
     public float GetLoudnessFromMicrohpohone()
     {
+        if (Microphone.devices.Length == 0)
+        {
+            return 0;
+        }
         return GetLoudnessFromAudio(Microphone.GetPosition(Microphone.devices[0]), microphoneClip);
     }
 

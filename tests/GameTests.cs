@@ -47,8 +47,9 @@ public class GameTests
     [Fact]
     public void PlayOpensTheMicSetup()
     {
-        var output = Run("click Play\nshow MicSetup\nshow MainMenu\n");
+        var output = Run("click Play\nwait 0.1\nshow MicSetup\nshow MainMenu\n");
         Assert.Contains("no microphone", output);
+        Assert.DoesNotContain(output, l => l.Contains("Exception"));
         Assert.StartsWith("MicSetup active=True", Shown(output, "MicSetup"));
         Assert.StartsWith("MainMenu active=False", Shown(output, "MainMenu"));
     }
