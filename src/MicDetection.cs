@@ -32,7 +32,7 @@ public class MicDetection : MonoBehaviour
         // zero.
         microphoneClip = Microphone.Start(microphoneName, true, 20, AudioSettings.outputSampleRate);
     }
-    public float GetLoudnessFromMicrohpohone()
+    public float GetLoudnessFromMicrophone()
     {
         if (Microphone.devices.Length == 0)
         {

@@ -165,7 +165,7 @@ public class PlayerController : MonoBehaviour
 
     public void PlayerUsingMicControls()
     {
-        float loudness = detector.GetLoudnessFromMicrohpohone() * loudnessSensitivity;
+        float loudness = detector.GetLoudnessFromMicrophone() * loudnessSensitivity;
         // Scaled loudness under threshold is treated as silence.
         if (loudness < threshold)
         {
@@ -193,7 +193,7 @@ public class PlayerController : MonoBehaviour
 
     public void BuildChargeShot()
     {
-        float loudness = detector.GetLoudnessFromMicrohpohone() * loudnessSensitivity;
+        float loudness = detector.GetLoudnessFromMicrophone() * loudnessSensitivity;
 
         // Charge grows with loudness every frame the mic is above threshold; clamped to 0 to 2000,
         // matching the space-key path.

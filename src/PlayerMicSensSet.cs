@@ -17,7 +17,7 @@ public class PlayerMicSensSet : MonoBehaviour
         // This slider is multiplied into the loudness as a gain, despite its name.
         loudnessSensitivity = thresholdSlider.value;
 
-        float loudness = detector.GetLoudnessFromMicrohpohone() * loudnessSensitivity;
+        float loudness = detector.GetLoudnessFromMicrophone() * loudnessSensitivity;
         // threshold is set in the inspector; the visual shows zero below it so the player can see
         // which level counts as input.
         if (loudness < threshold)
